@@ -5,6 +5,7 @@ public class TimeSync : MonoBehaviour
 {
 
 	public bool AllowOfflineWork;
+	public string ServerAddress = "http://api.timeserver.example/timestamp.php";
 
 	private static TimeSync _instance;
 
@@ -62,7 +63,7 @@ public class TimeSync : MonoBehaviour
 	{
 		while (!IsTimeSynced)
 		{
-			WWW request = new WWW("http://api.timeserver.example/timestamp.php");
+			WWW request = new WWW(ServerAddress);
 			yield return request;
 
 			// Taken right after the response so elapsed seconds count from when the server value

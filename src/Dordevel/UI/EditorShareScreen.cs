@@ -172,7 +172,7 @@ namespace Dordevel.UI
         {
             _popup.Show(Localizator.s("reset"), () =>
             {
-                _controller.GoToScreen<EditorBackgroundImageScreen>(this, true);
+                _controller.GoToScreen<EditorBackgroundImageScreen>(this, new object[] {true});
             }, () => { });
         }
 
