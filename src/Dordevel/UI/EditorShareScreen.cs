@@ -186,6 +186,7 @@ namespace Dordevel.UI
             // if screenshot already saved
             if (_savedPath != null)
             {
+                SetInProgress(false);
                 SetState(State.Share);
                 return;
             }
