@@ -39,7 +39,7 @@ public class TimeSync : MonoBehaviour
 	public int Time
 	{
 		// Example: synced at game time 10 to 1000, game time 25 gives 1015.
-		get { return (int)(UnityEngine.Time.time - _startInternalTime + _startExternalTime); }
+		get { return (int)(UnityEngine.Time.time - _startInternalTime) + _startExternalTime; }
 	}
 
 	private void Awake()
