@@ -28,6 +28,7 @@ public abstract class SceneTest : IDisposable
     {
         Engine.Reset();
         Console.SetOut(_console);
+        Directory.Delete(Pictures, true);
     }
 
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
