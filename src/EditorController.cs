@@ -84,9 +84,10 @@ public class EditorController
     public float GetLoopDuration()
     {
         float duration = 0f;
-        for (int i = 0; _view.GetImage(i) != null; i++)
+        PhotoEditorElement element;
+        for (int i = 0; (element = _view.GetImage(i)) != null; i++)
         {
-            var model = _view.GetModel(_view.GetImage(i));
+            var model = _view.GetModel(element);
             if (model.IsAnimated() && model.sticker != null)
             {
                 duration = Mathf.Max(duration, model.GetSprites().Length / (float)model.sticker.FramesPerSecond);

@@ -25,6 +25,8 @@ namespace DG.Tweening
 
         internal abstract float Duration { get; }
 
+        internal bool TargetDestroyed => !(target is null) && target == null;
+
         internal virtual bool Started => true;
 
         // Sets the state at time t (0 to Duration) of one loop.
@@ -125,7 +127,7 @@ namespace DG.Tweening
             foreach (var (at, tween) in _items)
             {
                 float local = t - at - tween.delay;
-                if (!(tween.target is null) && tween.target == null)
+                if (tween.TargetDestroyed)
                 {
                     continue;
                 }
@@ -164,7 +166,7 @@ namespace DG.Tweening
         {
             foreach (var t in _tweens.ToList())
             {
-                if (!t.killed && !(t.target is null) && t.target == null)
+                if (!t.killed && t.TargetDestroyed)
                 {
                     t.killed = true;
                 }
@@ -213,13 +215,8 @@ namespace DG.Tweening
             return t;
         }
 
-        private static Tweener ColorTo(UnityEngine.Object target, Func<Color> get, Action<Color> set, Color end, float duration)
-        {
-            return To(target, get, set, end, duration, Color.Lerp);
-        }
-
-        public static Tweener DOColor(this Graphic g, Color end, float duration) => ColorTo(g, () => g.color, c => g.color = c, end, duration);
-        public static Tweener DOColor(this SpriteRenderer r, Color end, float duration) => ColorTo(r, () => r.color, c => r.color = c, end, duration);
+        public static Tweener DOColor(this Graphic g, Color end, float duration) => To(g, () => g.color, c => g.color = c, end, duration, Color.Lerp);
+        public static Tweener DOColor(this SpriteRenderer r, Color end, float duration) => To(r, () => r.color, c => r.color = c, end, duration, Color.Lerp);
 
         public static Tweener DOAnchorPos(this RectTransform t, Vector2 end, float duration) =>
             To(t, () => t.anchoredPosition, v => t.anchoredPosition = v, end, duration, (a, b, p) => a + (b - a) * p);

@@ -25,6 +25,7 @@ namespace UnityEngine
         private static List<(MonoBehaviour owner, string method, float at, float rate)> _invokes = new List<(MonoBehaviour, string, float, float)>();
         private static readonly ConcurrentQueue<Action> _messages = new ConcurrentQueue<Action>();
         private static readonly List<Task> _pending = new List<Task>();
+        private static readonly Dictionary<Type, int> _orders = new Dictionary<Type, int>();
         private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
 
         internal static int NextId()
@@ -189,7 +190,16 @@ namespace UnityEngine
 
         private static List<MonoBehaviour> Ordered(List<MonoBehaviour> list)
         {
-            return list.OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0).ThenBy(b => b._id).ToList();
+            return list.OrderBy(b => ExecutionOrder(b.GetType())).ThenBy(b => b._id).ToList();
+        }
+
+        private static int ExecutionOrder(Type type)
+        {
+            if (!_orders.TryGetValue(type, out var order))
+            {
+                _orders[type] = order = type.GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0;
+            }
+            return order;
         }
 
         internal static IEnumerable<GameObject> SceneObjects()
@@ -317,7 +327,7 @@ namespace UnityEngine
 
         internal static void StopCoroutines(MonoBehaviour owner)
         {
-            _routines.Where(r => r.owner == owner || ReferenceEquals(r.owner, owner)).ToList().ForEach(r => r.done = true);
+            _routines.Where(r => ReferenceEquals(r.owner, owner)).ToList().ForEach(r => r.done = true);
         }
 
         private static bool Ready(Coroutine r)
