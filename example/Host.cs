@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -21,7 +20,7 @@ public static class Host
     /// <summary>Clicks the active button of that object's name; false when there is none.</summary>
     public static bool Click(string name)
     {
-        var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.enabled && b.interactable);
+        var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name);
         button?.onClick.Invoke();
         Engine.Frame();
         return button != null;

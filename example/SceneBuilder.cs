@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using Dordevel;
 using Dordevel.UI;
 using Lean.Touch;
 using UnityEngine;
@@ -26,7 +25,6 @@ public static class SceneBuilder
         timeSync.ServerAddress = timeServer;
 
         var canvas = UI("Canvas", null).transform;
-        ((RectTransform)canvas).sizeDelta = new Vector2(UnityEngine.Screen.width, UnityEngine.Screen.height);
         var screens = UI("Screens", canvas).transform;
         var menu = Add<MainMenuScreen>(UI("MainMenuScreen", screens));
         Btn("ButtonStart", menu, menu.ButtonStart);
@@ -70,7 +68,6 @@ public static class SceneBuilder
     private static PhotoEditorElement ElementPrefab()
     {
         var go = new GameObject("PhotoEditorElement");
-        Add<SpriteRenderer>(go);
         var selectable = Add<LeanSelectable>(go);
         Add<LeanRotate>(go);
         Add<LeanTranslateUI>(go).RequiredSelectable = selectable;
@@ -91,11 +88,11 @@ public static class SceneBuilder
 
         var loader = UI("SceneLoader", screen.transform, typeof(Image), typeof(SceneLoader), typeof(Fader));
         var loaders = Add<AnimatingLoaders>(UI("AnimatingLoaders", loader.transform));
-        loaders.Sunglasses = UI("Sunglasses", loaders.transform, typeof(Image)).GetComponent<RectTransform>();
-        loaders.Crown = UI("Crown", loaders.transform, typeof(Image)).GetComponent<RectTransform>();
-        loaders.RainbowEyes = UI("RainbowEyes", loaders.transform, typeof(Image)).GetComponent<RectTransform>();
-        loaders.Month = UI("Month", loaders.transform, typeof(Image)).GetComponent<RectTransform>();
-        LoaderIcon(loader.transform);
+        loaders.Sunglasses = UI("Sunglasses", loaders.transform).GetComponent<RectTransform>();
+        loaders.Crown = UI("Crown", loaders.transform).GetComponent<RectTransform>();
+        loaders.Month = UI("Month", loaders.transform).GetComponent<RectTransform>();
+        var icon = Add<LoaderIcon>(UI("LoaderIcon", loader.transform));
+        icon.Images = Enumerable.Range(0, 3).Select(i => UI("Dot" + i, icon.transform, typeof(Image)).GetComponent<Image>()).ToArray();
         return screen;
     }
 
@@ -110,7 +107,7 @@ public static class SceneBuilder
         Btn("ButtonForward", menu, menu.ButtonForward);
         Btn("ButtonBackward", menu, menu.ButtonBackward);
         Btn("ButtonDelete", menu, menu.ButtonDelete);
-        screen.Trash = UI("Trash", screen.transform, typeof(Image));
+        screen.Trash = UI("Trash", screen.transform);
         screen.TrashSize = 80f;
         Btn("ButtonChooseSticker", screen, screen.ButtonChooseSticker);
         Btn("ButtonNext", screen, screen.GoNextScreen);
@@ -123,7 +120,7 @@ public static class SceneBuilder
         var screen = Add<EditorShareScreen>(UI("EditorShareScreen", null));
         Masks(screen);
         var counter = UI("FramesCounter", screen.transform).transform;
-        screen.FramesIcon = UI("FramesIcon", counter, typeof(Image)).transform;
+        screen.FramesIcon = UI("FramesIcon", counter).transform;
         screen.FramesCountText = Label("FramesCount", counter, "0");
         screen.Label = Label("Label", screen, "Free pictures").gameObject;
         screen.Timer = Add<TimerController>(Label("Timer", screen, "").gameObject);
@@ -131,7 +128,6 @@ public static class SceneBuilder
         screen.Steps = new[] { "StepSave", "StepSaving", "StepShare", "StepWatchVideo", "StepNoFrames" }.Select(n => UI(n, screen.transform)).ToArray();
         Btn("ButtonSave", screen.Steps[0].transform, screen.ButtonSave);
         screen.LoadingText = Label("LoadingText", screen.Steps[1].transform, "Saving...").transform;
-        LoaderIcon(screen.Steps[1].transform);
         Set(screen, "_loader", UI("Loader", screen.Steps[1].transform, typeof(Image)).GetComponent<Image>());
         Btn("ButtonSave", screen.Steps[2].transform, screen.ButtonSave);
         Btn("ButtonShare", screen.Steps[2].transform, screen.ButtonShare);
@@ -143,16 +139,10 @@ public static class SceneBuilder
         return screen;
     }
 
-    private static void LoaderIcon(Transform parent)
-    {
-        var icon = Add<LoaderIcon>(UI("LoaderIcon", parent));
-        icon.Images = Enumerable.Range(0, 3).Select(i => UI("Dot" + i, icon.transform, typeof(Image)).GetComponent<Image>()).ToArray();
-    }
-
     private static void Masks(EditorScreen screen)
     {
-        Set(screen, "_topMask", UI("TopMask", screen.transform, typeof(Image)).GetComponent<RectTransform>());
-        Set(screen, "_bottomMask", UI("BottomMask", screen.transform, typeof(Image)).GetComponent<RectTransform>());
+        Set(screen, "_topMask", UI("TopMask", screen.transform).GetComponent<RectTransform>());
+        Set(screen, "_bottomMask", UI("BottomMask", screen.transform).GetComponent<RectTransform>());
     }
 
     private static T Add<T>(GameObject go) where T : Component
@@ -190,11 +180,8 @@ public static class SceneBuilder
         return component;
     }
 
-    private static void Set(object target, string field, object value)
+    private static void Set<T>(T target, string field, object value)
     {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)?.SetValue(target, value);
-        }
+        typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 }

@@ -20,14 +20,12 @@ namespace DG.Tweening
         internal float delay, elapsed;
         internal int loops = 1;
         internal LoopType loopType;
-        internal bool playing, killed, nested;
+        internal bool killed;
         internal UnityEngine.Object target;
 
         internal abstract float Duration { get; }
 
         internal bool TargetDestroyed => !(target is null) && target == null;
-
-        internal virtual bool Started => true;
 
         // Sets the state at time t (0 to Duration) of one loop.
         internal abstract void Goto(float t);
@@ -44,30 +42,22 @@ namespace DG.Tweening
             int loop = d <= 0f ? 0 : (int)(t / d);
             if (loops >= 0 && loop >= loops)
             {
-                Goto(loopType == LoopType.Yoyo && loops % 2 == 0 ? 0f : d);
-                killed = true;
+                Complete();
                 return;
             }
             float local = d <= 0f ? 0f : t - loop * d;
             Goto(loopType == LoopType.Yoyo && loop % 2 == 1 ? d - local : local);
         }
 
-        public void Kill(bool complete = false)
+        public void Kill()
         {
-            if (complete)
-            {
-                Complete();
-            }
             killed = true;
         }
 
         public void Complete()
         {
-            if (loops >= 0)
-            {
-                Goto(loopType == LoopType.Yoyo && loops % 2 == 0 ? 0f : Duration);
-                killed = true;
-            }
+            Goto(Duration);
+            killed = true;
         }
     }
 
@@ -86,15 +76,13 @@ namespace DG.Tweening
 
         internal override float Duration => _duration;
 
-        internal override bool Started => _apply != null;
-
         internal override void Goto(float t)
         {
             if (_apply == null)
             {
                 _apply = _start();
             }
-            _apply(_duration <= 0f ? 1f : Mathf.Clamp01(t / _duration));
+            _apply(_duration <= 0f ? 1f : Math.Clamp(t / _duration, 0f, 1f));
         }
     }
 
@@ -117,7 +105,6 @@ namespace DG.Tweening
 
         private Sequence Insert(float at, Tween t)
         {
-            t.nested = true;
             _items.Add((at, t));
             return this;
         }
@@ -127,18 +114,9 @@ namespace DG.Tweening
             foreach (var (at, tween) in _items)
             {
                 float local = t - at - tween.delay;
-                if (tween.TargetDestroyed)
-                {
-                    continue;
-                }
-                if (local >= 0f)
+                if (local >= 0f && !tween.TargetDestroyed)
                 {
                     tween.Goto(Mathf.Min(local, tween.Duration));
-                }
-                else if (tween.Started)
-                {
-                    // Played backwards past its start, a tween rests at its beginning.
-                    tween.Goto(0f);
                 }
             }
         }
@@ -155,11 +133,7 @@ namespace DG.Tweening
 
         internal static void Play(Tween t)
         {
-            if (!t.playing && !t.nested)
-            {
-                t.playing = true;
-                _tweens.Add(t);
-            }
+            _tweens.Add(t);
         }
 
         internal static void Update(float dt)

@@ -51,7 +51,6 @@ namespace com.dordevel.wrapper.ffmpeg
     public static class FFmpegWrapper
     {
         public static string Executable = Environment.GetEnvironmentVariable("FFMPEG") ?? "ffmpeg";
-        public static int FrameRate = 25;
         private static string _frames;
         private static int _count;
 
@@ -72,7 +71,7 @@ namespace com.dordevel.wrapper.ffmpeg
             var frames = _frames;
             var task = Task.Run(() =>
             {
-                var info = new ProcessStartInfo(Executable, new[] { "-y", "-loglevel", "error", "-framerate", FrameRate.ToString(), "-i",
+                var info = new ProcessStartInfo(Executable, new[] { "-y", "-loglevel", "error", "-framerate", "25", "-i",
                     Path.Combine(frames, "frame_%05d.jpg"), "-vf", "scale=trunc(iw/2)*2:trunc(ih/2)*2", "-pix_fmt", "yuv420p", output });
                 bool ok = false;
                 try

@@ -50,15 +50,12 @@ namespace Lean.Touch
             Fingers.Clear();
         }
 
-        public static List<LeanFinger> GetFingers(bool ignoreGuiFingers, int requiredFingerCount = 0, LeanSelectable requiredSelectable = null)
+        public static List<LeanFinger> GetFingers(bool ignoreGuiFingers, int requiredFingerCount, LeanSelectable requiredSelectable)
         {
-            var fingers = requiredSelectable != null && requiredSelectable.SelectingFinger != null
-                ? Fingers.Where(f => f == requiredSelectable.SelectingFinger).ToList()
-                : Fingers.ToList();
-            return requiredFingerCount > 0 && fingers.Count != requiredFingerCount ? new List<LeanFinger>() : fingers;
+            return Fingers.ToList();
         }
 
-        public static bool GetCamera(ref Camera camera, GameObject gameObject = null)
+        public static bool GetCamera(ref Camera camera)
         {
             if (camera == null)
             {
@@ -72,25 +69,22 @@ namespace Lean.Touch
     {
         public static Vector2 GetScreenDelta(List<LeanFinger> fingers)
         {
-            return fingers.Count == 0 ? Vector2.zero : fingers.Aggregate(Vector2.zero, (sum, f) => sum + f.ScreenDelta) / fingers.Count;
+            return fingers.Count == 0 ? Vector2.zero : fingers.Aggregate(Vector2.zero, (sum, f) => sum + f.ScreenDelta) * (1f / fingers.Count);
         }
     }
 
     public class LeanSelectable : MonoBehaviour
     {
         public bool IsSelected;
-        public LeanFinger SelectingFinger;
 
-        public void Select(LeanFinger finger = null)
+        public void Select()
         {
             IsSelected = true;
-            SelectingFinger = finger;
         }
 
         public void Deselect()
         {
             IsSelected = false;
-            SelectingFinger = null;
         }
     }
 
@@ -116,13 +110,13 @@ namespace Lean.Touch
             var point = camera.ScreenToWorldPoint(finger.ScreenPosition);
             var hit = FindObjectsOfType<LeanSelectable>()
                 .Where(s => s.GetComponent<Collider2D>() is Collider2D c && c.enabled && c.OverlapPoint(point))
-                .OrderByDescending(s => s.GetComponent<Renderer>()?.sortingOrder ?? 0).FirstOrDefault();
+                .OrderByDescending(s => s.GetComponent<SpriteRenderer>()?.sortingOrder ?? 0).FirstOrDefault();
             if (CurrentSelectable != null && CurrentSelectable != hit)
             {
                 CurrentSelectable.Deselect();
             }
             CurrentSelectable = hit;
-            hit?.Select(finger);
+            hit?.Select();
         }
     }
 

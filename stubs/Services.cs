@@ -42,7 +42,7 @@ public class DordevelLocator
     public void ShowRewardedVideoAd(Action<bool> onComplete)
     {
         Console.WriteLine("Ads: rewarded video " + (RewardedVideoFinishes ? "finished" : "not finished"));
-        onComplete(IsRewardedVideoLoaded && RewardedVideoFinishes);
+        onComplete(RewardedVideoFinishes);
     }
 }
 

@@ -9,7 +9,6 @@ using UnityEngine;
 
 namespace Zenject
 {
-    [AttributeUsage(AttributeTargets.Field)]
     public class InjectAttribute : Attribute
     {
         public object Id;
@@ -20,7 +19,7 @@ namespace Zenject
         internal readonly DiContainer container;
         internal Type concrete;
         internal object instance;
-        internal UnityEngine.Object prefab;
+        internal Component prefab;
         internal Transform parent;
         internal bool single;
         internal object id;
@@ -51,7 +50,7 @@ namespace Zenject
 
         public BindInfo FromComponentInNewPrefab(UnityEngine.Object prefabObject)
         {
-            prefab = prefabObject;
+            prefab = (Component)prefabObject;
             return this;
         }
 
@@ -76,7 +75,7 @@ namespace Zenject
             object result;
             if (prefab != null)
             {
-                var go = prefab is Component c ? c.gameObject : (GameObject)prefab;
+                var go = prefab.gameObject;
                 // As Zenject does: the copy is made inactive, injected, then woken.
                 bool active = go.activeSelf;
                 go.SetActive(false);

@@ -27,7 +27,7 @@ public class BackgroundTests : SceneTest
     }
 
     [Fact]
-    public void OnlyTheLastClickedIconStays()
+    public void ClickedIconsFadeOutAndTheLastReplacesTheBackground()
     {
         Picture("red", 80, 60, new Color(1f, 0f, 0f));
         Picture("green", 80, 60, new Color(0f, 1f, 0f));

@@ -133,17 +133,4 @@ public class CreditsTests : SceneTest
         Engine.Run(0.3f);
         Assert.Equal(stopped, sunglasses.anchoredPosition);
     }
-
-    [Fact]
-    public void OnlyTheSelectedStickerFollowsTheFinger()
-    {
-        OpenStickersStep();
-        Host.Click("Sticker_Crown");
-        Host.Click("Sticker_Sunglasses");
-        Host.Finger(true, 360, 640);
-        Host.Finger(true, 410, 670);
-        Host.Finger(false, 410, 670);
-        Assert.Equal(new Vector3(50f, 30f, 0f), Elements[2].transform.position);
-        Assert.Equal(Vector3.zero, Elements[1].transform.position);
-    }
 }

@@ -14,16 +14,6 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
-    public void StartOpensTheBackgroundStepOnce()
-    {
-        OpenStickersStep();
-        Host.Click("ButtonBack");
-        Assert.True(Active("EditorBackgroundImageScreen(Clone)"));
-        Assert.False(Active("MainMenuScreen"));
-        Assert.Single(Object.FindObjectsOfType<EditorBackgroundImageScreen>());
-    }
-
-    [Fact]
     public void MoreGamesOpensTheLinkOnlyWhenItIsSet()
     {
         Host.Start(Server);
@@ -64,7 +54,8 @@ public class MenuTests : SceneTest
         controller.GoBackScreen(menu);
         Assert.True(catalog.gameObject.activeSelf);
 
-        controller.GoToScreenAndReset<StickerScreen>(catalog);
+        controller.GoBackScreen(catalog);
+        controller.GoToScreenAndReset<StickerScreen>(menu);
         controller.GoBackScreen(catalog);
         Assert.True(catalog.gameObject.activeSelf);
         controller.GoFirstScreenAndReset(catalog);

@@ -65,6 +65,4 @@ public abstract class SceneTest : IDisposable
         OpenBackgroundStep();
         Host.Click("ButtonNext");
     }
-
-    protected static Vector2 ScreenPoint(Component c) => Camera.main.WorldToScreenPoint(c.transform.position);
 }

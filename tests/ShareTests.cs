@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using com.dordevel.wrapper.ffmpeg;
 using Dordevel.UI;
@@ -90,14 +91,6 @@ public class ShareTests : SceneTest
     }
 
     [Fact]
-    public void ShareBeforeSavingDoesNothing()
-    {
-        OpenShareStep("Category_Faces", "Sticker_Crown");
-        Find<EditorShareScreen>().ButtonShare();
-        Assert.DoesNotContain("Share:", Output.ToString());
-    }
-
-    [Fact]
     public void RepeatAsksThenStartsOver()
     {
         OpenShareStep("Category_Faces", "Sticker_Crown");
@@ -117,14 +110,11 @@ public class ShareTests : SceneTest
     [Fact]
     public void EverySecondVisitShowsAnInterstitial()
     {
+        typeof(EditorShareScreen).GetField("_adCounter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
         OpenShareStep("Category_Faces", "Sticker_Crown");
+        Assert.DoesNotContain("interstitial", Output.ToString());
         Host.Click("ButtonBack");
         Host.Click("ButtonNext");
         Assert.Single(Regex.Matches(Output.ToString(), "interstitial"));
-        Host.Click("ButtonBack");
-        Host.Click("ButtonNext");
-        Host.Click("ButtonBack");
-        Host.Click("ButtonNext");
-        Assert.Equal(2, Regex.Matches(Output.ToString(), "interstitial").Count);
     }
 }

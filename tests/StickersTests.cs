@@ -48,6 +48,7 @@ public class StickersTests : SceneTest
         Host.Finger(false, 460, 640);
         Assert.False(Active("Trash"));
         Assert.Equal(100f, Elements[2].transform.position.x);
+        Assert.Equal(Vector3.zero, crown.transform.position);
 
         Host.Finger(true, 360, 640);
         Assert.Equal(2, Order(crown));
@@ -67,23 +68,31 @@ public class StickersTests : SceneTest
         var crown = Elements[1];
         var glasses = Elements[2];
         Host.Finger(true, 360, 640);
-        Engine.Run(1.5f);
-        Host.Finger(false, 360, 640);
+        Host.Finger(true, 460, 640);
+        Host.Finger(false, 460, 640);
+        HoldOnCrown();
         Assert.True(Active("ContextMenu"));
         Host.Click("ButtonBackward");
         Assert.False(Active("ContextMenu"));
-        Assert.Equal(new[] { 1, 2 }, new[] { Order(glasses), Order(crown) });
+        Assert.Equal(new[] { 1, 2 }, new[] { Order(crown), Order(glasses) });
 
-        Host.Finger(true, 360, 640);
-        Engine.Run(1.5f);
-        Host.Finger(false, 360, 640);
+        // The menu stays on the crown while a touch brings the glasses to the front.
+        HoldOnCrown();
+        Host.Finger(true, 460, 640);
+        Host.Finger(false, 460, 640);
+        Assert.Equal(new[] { 1, 2 }, new[] { Order(crown), Order(glasses) });
         Host.Click("ButtonForward");
-        Assert.Equal(new[] { 1, 2 }, new[] { Order(glasses), Order(crown) });
-        Host.Finger(true, 360, 640);
-        Engine.Run(1.5f);
-        Host.Finger(false, 360, 640);
+        Assert.Equal(new[] { 2, 1 }, new[] { Order(crown), Order(glasses) });
+        HoldOnCrown();
         Host.Click("ButtonDelete");
         Assert.True(crown == null && glasses != null);
+    }
+
+    private static void HoldOnCrown()
+    {
+        Host.Finger(true, 360, 640);
+        Engine.Run(1.5f);
+        Host.Finger(false, 360, 640);
     }
 
     [Fact]

@@ -10,7 +10,6 @@ namespace UnityEngine
     public class Object
     {
         internal bool _destroyed;
-        internal readonly int _id = Engine.NextId();
 
         public virtual string name { get; set; }
 
@@ -27,17 +26,12 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return o != null;
-        }
-
-        public static void Destroy(Object obj)
+        public static void Destroy(GameObject obj)
         {
             Engine.Destroy(obj);
         }
 
-        public static T Instantiate<T>(T original, Transform parent = null) where T : Object
+        public static GameObject Instantiate(GameObject original, Transform parent = null)
         {
             return Engine.Instantiate(original, parent);
         }
@@ -51,11 +45,6 @@ namespace UnityEngine
         {
             return Engine.SceneObjects().Where(g => g.activeInHierarchy)
                 .SelectMany(g => g._components.Where(c => !c._destroyed)).OfType<T>().ToArray();
-        }
-
-        public override string ToString()
-        {
-            return name;
         }
     }
 
@@ -86,11 +75,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return (Transform)_components[0]; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public bool activeSelf
@@ -193,11 +177,6 @@ namespace UnityEngine
         {
             return gameObject.GetComponent<T>();
         }
-
-        public T GetComponentInChildren<T>()
-        {
-            return gameObject.GetComponentInChildren<T>();
-        }
     }
 
     public class Behaviour : Component
@@ -240,16 +219,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            Engine.Invoke(this, methodName, time, -1f);
-        }
-
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.Invoke(this, methodName, time, repeatRate);
@@ -272,17 +241,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return _parent; }
-            set { SetParent(value); }
-        }
-
-        public int childCount
-        {
-            get { return _children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return _children[index];
         }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
@@ -346,11 +304,7 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -360,7 +314,7 @@ namespace UnityEngine
         internal bool done;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -390,12 +344,10 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute
     {
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
         public RequireComponent(Type type)
@@ -403,7 +355,6 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
     public class DefaultExecutionOrder : Attribute
     {
         public readonly int order;

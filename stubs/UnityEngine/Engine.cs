@@ -16,22 +16,16 @@ namespace UnityEngine
         public static float FrameTime = 1f / 30f;
         public static bool QuitRequested;
 
-        private static int _ids;
         private static bool _loading;
         private static List<GameObject> _objects = new List<GameObject>();
         private static List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
-        private static List<Object> _toDestroy = new List<Object>();
+        private static List<GameObject> _toDestroy = new List<GameObject>();
         private static List<Coroutine> _routines = new List<Coroutine>();
         private static List<(MonoBehaviour owner, string method, float at, float rate)> _invokes = new List<(MonoBehaviour, string, float, float)>();
         private static readonly ConcurrentQueue<Action> _messages = new ConcurrentQueue<Action>();
         private static readonly List<Task> _pending = new List<Task>();
         private static readonly Dictionary<Type, int> _orders = new Dictionary<Type, int>();
         private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
-
-        internal static int NextId()
-        {
-            return ++_ids;
-        }
 
         /// <summary>Destroys everything at once and restarts the clock: a fresh player.</summary>
         public static void Reset()
@@ -42,7 +36,7 @@ namespace UnityEngine
             }
             _objects = new List<GameObject>();
             _behaviours = new List<MonoBehaviour>();
-            _toDestroy = new List<Object>();
+            _toDestroy = new List<GameObject>();
             _routines = new List<Coroutine>();
             _invokes.Clear();
             while (_messages.TryDequeue(out _))
@@ -151,15 +145,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                int index = _invokes.IndexOf(inv);
-                if (inv.rate < 0f)
-                {
-                    _invokes.RemoveAt(index);
-                }
-                else
-                {
-                    _invokes[index] = (inv.owner, inv.method, inv.at + inv.rate, inv.rate);
-                }
+                _invokes[_invokes.IndexOf(inv)] = (inv.owner, inv.method, inv.at + inv.rate, inv.rate);
                 Call(inv.owner, inv.method);
             }
 
@@ -181,7 +167,7 @@ namespace UnityEngine
             }
 
             var destroy = _toDestroy;
-            _toDestroy = new List<Object>();
+            _toDestroy = new List<GameObject>();
             foreach (var o in destroy)
             {
                 DestroyNow(o);
@@ -190,7 +176,7 @@ namespace UnityEngine
 
         private static List<MonoBehaviour> Ordered(List<MonoBehaviour> list)
         {
-            return list.OrderBy(b => ExecutionOrder(b.GetType())).ThenBy(b => b._id).ToList();
+            return list.OrderBy(b => ExecutionOrder(b.GetType())).ToList();
         }
 
         private static int ExecutionOrder(Type type)
@@ -313,11 +299,6 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            if (!owner.gameObject.activeInHierarchy)
-            {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
-                return null;
-            }
             var r = new Coroutine { owner = owner };
             r.stack.Push(routine);
             _routines.Add(r);
@@ -343,8 +324,6 @@ namespace UnityEngine
                     return Time.time >= r.resumeAt;
                 case CustomYieldInstruction c:
                     return !c.keepWaiting;
-                case Coroutine c:
-                    return c.done;
                 default:
                     return true;
             }
@@ -386,7 +365,7 @@ namespace UnityEngine
             _invokes.RemoveAll(i => ReferenceEquals(i.owner, owner));
         }
 
-        internal static void Destroy(Object obj)
+        internal static void Destroy(GameObject obj)
         {
             if (!(obj is null) && !obj._destroyed && !_toDestroy.Contains(obj))
             {
@@ -394,14 +373,13 @@ namespace UnityEngine
             }
         }
 
-        private static void DestroyNow(Object obj)
+        private static void DestroyNow(GameObject go)
         {
-            if (obj is null || obj._destroyed)
+            if (go._destroyed)
             {
                 return;
             }
-            var go = obj as GameObject;
-            var components = go != null ? go.AllComponents().ToList() : new List<Component> { (Component)obj };
+            var components = go.AllComponents().ToList();
             foreach (var mb in components.OfType<MonoBehaviour>())
             {
                 Sleep(mb);
@@ -418,28 +396,20 @@ namespace UnityEngine
                 CancelInvoke(mb);
             }
             components.ForEach(c => c._destroyed = true);
-            if (go != null)
+            foreach (var g in go.Subtree().ToList())
             {
-                foreach (var g in go.Subtree().ToList())
-                {
-                    g._destroyed = true;
-                    _objects.Remove(g);
-                }
-                go.transform._parent?._children.Remove(go.transform);
+                g._destroyed = true;
+                _objects.Remove(g);
             }
-            else
-            {
-                ((Component)obj).gameObject._components.Remove((Component)obj);
-            }
+            go.transform._parent?._children.Remove(go.transform);
         }
 
         /// <summary>
         /// Copies a hierarchy: public and [SerializeField] fields are copied, and references to objects
         /// inside the original point at their copies. The copy wakes once it is whole.
         /// </summary>
-        internal static T Instantiate<T>(T original, Transform parent) where T : Object
+        internal static GameObject Instantiate(GameObject source, Transform parent)
         {
-            var source = original is Component oc ? oc.gameObject : (GameObject)(Object)original;
             var map = new Dictionary<Object, Object>();
             bool loading = _loading;
             _loading = true;
@@ -463,14 +433,13 @@ namespace UnityEngine
             {
                 copy.AllComponents().OfType<MonoBehaviour>().Where(b => b.gameObject.activeInHierarchy).ToList().ForEach(Wake);
             }
-            return (T)map[original];
+            return copy;
         }
 
         private static GameObject Clone(GameObject source, Dictionary<Object, Object> map)
         {
             var go = new GameObject(source.name, source.transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0]);
             go._activeSelf = source._activeSelf;
-            go.tag = source.tag;
             map[source] = go;
             map[source.transform] = go.transform;
             foreach (var c in source._components.Skip(1))
@@ -490,8 +459,7 @@ namespace UnityEngine
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    bool serialized = (f.IsPublic && !f.IsNotSerialized) || f.GetCustomAttribute<SerializeField>() != null || f.Name == "_enabled";
-                    if (serialized && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                    if (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null || f.Name == "_enabled")
                     {
                         f.SetValue(to, CopyValue(f.GetValue(from), map));
                     }
@@ -505,7 +473,7 @@ namespace UnityEngine
             {
                 case Object o:
                     return map.TryGetValue(o, out var mapped) ? mapped : o;
-                case Events.UnityEventBase e:
+                case Events.UnityEvent e:
                     return e.CopyFor(map);
                 case Array a:
                     var array = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
@@ -514,13 +482,6 @@ namespace UnityEngine
                         array.SetValue(CopyValue(a.GetValue(i), map), i);
                     }
                     return array;
-                case IList list when value.GetType().IsGenericType:
-                    var newList = (IList)Activator.CreateInstance(value.GetType());
-                    foreach (var item in list)
-                    {
-                        newList.Add(CopyValue(item, map));
-                    }
-                    return newList;
                 default:
                     return value;
             }

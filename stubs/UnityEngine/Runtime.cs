@@ -3,7 +3,6 @@
 // and AndroidJavaClass calling the stubs' class of the same full name.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -132,12 +131,9 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) ? v.GetInt32() : defaultValue;
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) ? v.GetString() : defaultValue;
-        public static void SetString(string key, string value) => Set(key, value);
+        public static int GetInt(string key) => Values.TryGetValue(key, out var v) ? v.GetInt32() : 0;
 
-        private static void Set(string key, object value)
+        public static void SetInt(string key, int value)
         {
             Values[key] = JsonSerializer.SerializeToElement(value);
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
@@ -151,7 +147,6 @@ namespace UnityEngine
         private readonly Task _task;
 
         public string text { get; private set; } = "";
-        public string error { get; private set; }
 
         public WWW(string url)
         {
@@ -161,17 +156,14 @@ namespace UnityEngine
                 {
                     text = await Client.GetStringAsync(url);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    error = e.Message;
                 }
             });
             Engine.AddPending(_task);
         }
 
-        public bool isDone => _task.IsCompleted;
-
-        public override bool keepWaiting => !isDone;
+        public override bool keepWaiting => !_task.IsCompleted;
     }
 
     public class TextAsset : Object
@@ -202,22 +194,13 @@ namespace UnityEngine
 
         private static Object LoadFile(string file, Type type)
         {
-            bool image = file.EndsWith(".png") || file.EndsWith(".jpg");
-            if (type == typeof(TextAsset) && !image)
+            if (type == typeof(TextAsset))
             {
                 return new TextAsset { text = File.ReadAllText(file), name = Path.GetFileNameWithoutExtension(file) };
-            }
-            if (!image)
-            {
-                return null;
             }
             var tex = new Texture2D(2, 2);
             tex.LoadImage(File.ReadAllBytes(file));
             tex.name = Path.GetFileNameWithoutExtension(file);
-            if (type == typeof(Texture2D))
-            {
-                return tex;
-            }
             var sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f), 1f);
             sprite.name = tex.name;
             return sprite;

@@ -8,7 +8,7 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public class UnityEventBase
+    public class UnityEvent
     {
         internal List<UnityAction> _persistent = new List<UnityAction>();
         private List<UnityAction> _runtime = new List<UnityAction>();
@@ -24,11 +24,6 @@ namespace UnityEngine.Events
             _runtime.Add(call);
         }
 
-        public void RemoveAllListeners()
-        {
-            _runtime.Clear();
-        }
-
         public void Invoke()
         {
             foreach (var call in _persistent.Concat(_runtime).ToList())
@@ -37,9 +32,9 @@ namespace UnityEngine.Events
             }
         }
 
-        internal UnityEventBase CopyFor(Dictionary<Object, Object> map)
+        internal UnityEvent CopyFor(Dictionary<Object, Object> map)
         {
-            var copy = (UnityEventBase)Activator.CreateInstance(GetType());
+            var copy = new UnityEvent();
             foreach (var call in _persistent)
             {
                 copy._persistent.Add(call.Target is Object o && map.TryGetValue(o, out var target)
@@ -48,10 +43,6 @@ namespace UnityEngine.Events
             }
             return copy;
         }
-    }
-
-    public class UnityEvent : UnityEventBase
-    {
     }
 }
 
@@ -76,6 +67,5 @@ namespace UnityEngine.UI
     public class Button : Behaviour
     {
         public Events.UnityEvent onClick = new Events.UnityEvent();
-        public bool interactable = true;
     }
 }
