@@ -144,11 +144,11 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the method by name on every MonoBehaviour of this object.</summary>
-        public void SendMessage(string methodName, object value = null)
+        public void SendMessage(string methodName, object value)
         {
             foreach (var mb in _components.OfType<MonoBehaviour>().ToList())
             {
-                Engine.Call(mb, methodName, value == null ? new object[0] : new[] { value });
+                Engine.Call(mb, methodName, value);
             }
         }
 

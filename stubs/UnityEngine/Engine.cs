@@ -119,7 +119,7 @@ namespace UnityEngine
             Time.time += FrameTime;
 
             var list = Ordered(_behaviours.Where(b => b.isActiveAndEnabled).ToList());
-            foreach (var mb in list.Where(b => !b._started))
+            foreach (var mb in list)
             {
                 if (mb.isActiveAndEnabled && !mb._started)
                 {
@@ -141,11 +141,12 @@ namespace UnityEngine
 
             foreach (var inv in _invokes.ToList())
             {
-                if (!_invokes.Contains(inv) || inv.at > Time.time || inv.owner == null || !inv.owner.gameObject.activeInHierarchy)
+                int index = _invokes.IndexOf(inv);
+                if (index < 0 || inv.at > Time.time || inv.owner == null || !inv.owner.gameObject.activeInHierarchy)
                 {
                     continue;
                 }
-                _invokes[_invokes.IndexOf(inv)] = (inv.owner, inv.method, inv.at + inv.rate, inv.rate);
+                _invokes[index] = (inv.owner, inv.method, inv.at + inv.rate, inv.rate);
                 Call(inv.owner, inv.method);
             }
 

@@ -178,9 +178,8 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object
         {
-            var file = Directory.Exists(Path.Combine(Root, Path.GetDirectoryName(path)))
-                ? Directory.GetFiles(Path.Combine(Root, Path.GetDirectoryName(path)), Path.GetFileName(path) + ".*").FirstOrDefault()
-                : null;
+            var dir = Path.Combine(Root, Path.GetDirectoryName(path));
+            var file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(path) + ".*").FirstOrDefault() : null;
             return file == null ? null : (T)LoadFile(file, typeof(T));
         }
 
