@@ -84,9 +84,9 @@ public class ImageFitterHelper
                     Scale = Mathf.Max(coefX, coefY)
                 };
             }
-        }
 
-        _bgImage.SetState(newState, animated: false);
+            _bgImage.SetState(newState, animated: false);
+        }
     }
 
     public void OnBeginDrag()

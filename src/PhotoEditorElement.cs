@@ -24,7 +24,8 @@ public class PhotoEditorElement : MonoBehaviour
     private float _tickTime;
 
     /// <summary>
-    /// Re-init for the same key is skipped unless forced; each full init adds an OnChanged handler.
+    /// Re-init for the same key is skipped unless forced; a full init moves the OnChanged handler to
+    /// the new model.
     /// </summary>
     public void Init(EditorImageModel model, bool forceReset = false)
     {
@@ -39,6 +40,10 @@ public class PhotoEditorElement : MonoBehaviour
         _renderer.enabled = false;
 
         _sprites = model.GetSprites();
+        if (_model != null)
+        {
+            _model.OnChanged -= OnModelChanged;
+        }
         _model = model;
 
         _isPaused = false;
@@ -115,9 +120,10 @@ public class PhotoEditorElement : MonoBehaviour
     public void SetFullScreen()
     {
         float size = Mathf.Min(_camera.orthographicSize * 2f * _camera.aspect, _camera.orthographicSize * 2f);
+        // Rotation is cleared first, so the bounds are those of the unrotated sprite.
+        _transform.eulerAngles = Vector3.zero;
         float ratioX = size / _renderer.bounds.size.x * _transform.localScale.x;
         float ratioY = size / _renderer.bounds.size.y * _transform.localScale.y;
-        _transform.eulerAngles = Vector3.zero;
         _transform.position = Vector3.zero;
         _transform.localScale = Vector3.one * Mathf.Max(ratioX, ratioY);
     }
@@ -271,6 +277,10 @@ public class PhotoEditorElement : MonoBehaviour
     }
     private void OnDestroy()
     {
+        if (_model != null)
+        {
+            _model.OnChanged -= OnModelChanged;
+        }
         _renderer = null;
         _transform = null;
         _collider = null;

@@ -24,6 +24,8 @@ public class TimerController : MonoBehaviour
 	{
 		if (Time.time >= _finishTime)
 		{
+			// Stops the tick before the callback, which may start the timer again.
+			CancelInvoke();
 			if (_onComplete != null)
 				_onComplete();
 		}

@@ -1,5 +1,5 @@
 // Stand-in for DOTween (DG.Tweening): linear tweens and sequences with delays, loops (Restart, Yoyo),
-// Kill and Complete, run by the engine's frame loop. A tween reads its start value when it starts;
+// Kill, Rewind and Complete, run by the engine's frame loop. A tween reads its start value when it starts;
 // a tween nested in a sequence plays once; a tween whose target is destroyed stops.
 using System;
 using System.Collections.Generic;
@@ -52,6 +52,11 @@ namespace DG.Tweening
         public void Kill()
         {
             killed = true;
+        }
+
+        public void Rewind()
+        {
+            Goto(0f);
         }
 
         public void Complete()

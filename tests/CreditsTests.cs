@@ -36,6 +36,10 @@ public class CreditsTests : SceneTest
         timer.StartTimer(3725, null);
         Engine.Frame();
         Assert.Equal("1:02:05", Text("Timer"));
+        int finished = 0;
+        timer.StartTimer(1, () => finished++);
+        Engine.Run(3f);
+        Assert.Equal((1, "0:00"), (finished, Text("Timer")));
     }
 
     [Fact]

@@ -83,9 +83,19 @@ public class StickersTests : SceneTest
         Assert.Equal(new[] { 1, 2 }, new[] { Order(crown), Order(glasses) });
         Host.Click("ButtonForward");
         Assert.Equal(new[] { 2, 1 }, new[] { Order(crown), Order(glasses) });
+
+        // The crown is dropped on the trash while its menu is open, then Backward is pressed.
         HoldOnCrown();
+        Host.Finger(true, 360, 640);
+        Host.Finger(true, 670, 330);
+        Host.Finger(false, 670, 330);
+        Host.Click("ButtonBackward");
+        Assert.True(crown == null && !Active("ContextMenu"));
+        Host.Finger(true, 460, 640);
+        Engine.Run(1.5f);
+        Host.Finger(false, 460, 640);
         Host.Click("ButtonDelete");
-        Assert.True(crown == null && glasses != null);
+        Assert.True(glasses == null && Elements.Length == 1);
     }
 
     private static void HoldOnCrown()

@@ -147,6 +147,7 @@ namespace Dordevel.UI
             GalleryGrid.SetOnChoosedCallback(null);
             GalleryGrid.SetOnBeginChoosedCallback(null);
             GalleryGrid.SetOnNeedChoosedFromGalleryDelegateCallback(null);
+            GalleryGrid.SetOnIconsDataLoaded(null);
         }
 
 
@@ -279,7 +280,8 @@ namespace Dordevel.UI
             {
                 // With no gallery icons, no background pick will arrive, so the loading overlay is
                 // hidden here.
-                SceneLoader.Instance.Hide();
+                if (SceneLoader.Instance != null)
+                    SceneLoader.Instance.Hide();
             }
         }
 

@@ -216,10 +216,10 @@ namespace Dordevel.UI
                                 {
                                     _loader.fillAmount = 0;
                                     SetInProgress(false);
-                                    SetState(State.Save);
-                                    _popup.Show(Localizator.s("unable_to_save"), null, null);
                                     int fr = _playerData.GetInt(Data.Params.Frames);
                                     _playerData.SetInt(Data.Params.Frames, fr + 1);
+                                    SetState(State.Save);
+                                    _popup.Show(Localizator.s("unable_to_save"), null, null);
                                     Amplitude.Instance.logEvent("ShareError");
                                 }
                                 else
