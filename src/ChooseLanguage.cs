@@ -8,8 +8,8 @@ public class ChooseLanguage : MonoBehaviour
 	void Start()
 	{
 		// Any language other than Russian shows the English object.
-		var r = Localizator.GetLanguage().Equals(SystemLanguage.Russian);
-		Eng.SetActive(!r);
-		Rus.SetActive(r);
+		var isRussian = Localizator.GetLanguage().Equals(SystemLanguage.Russian);
+		Eng.SetActive(!isRussian);
+		Rus.SetActive(isRussian);
 	}
 }

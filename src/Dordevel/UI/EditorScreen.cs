@@ -65,13 +65,13 @@ namespace Dordevel.UI
 
         protected float GetBottomMaskHeight()
         {
-            int bottomPanelHeight = (int)_staticData.Get("TopPanelHeight");
+            int topPanelHeight = (int)_staticData.Get("TopPanelHeight");
             float hi = UnityEngine.Screen.height / transform.lossyScale.x;
             float wi = UnityEngine.Screen.width / transform.lossyScale.x;
 
             // The space left below the panel minus a square as wide as the screen; e.g. 1280 by
             // 720 with 160 gives 1120 − 720 = 400. This can be negative on wide screens.
-            float bottomMaskSize = (((1280f - bottomPanelHeight) / 1280f) * hi) - wi;
+            float bottomMaskSize = (((1280f - topPanelHeight) / 1280f) * hi) - wi;
             return bottomMaskSize;
         }
 

@@ -20,14 +20,14 @@ namespace Dordevel.UI
         /// </summary>
         private void Awake()
         {
-            var scenesScreens = FindObjectsOfType<AbstractScreen>();
-            for (var i = 0; i < scenesScreens.Length; i++)
+            var sceneScreens = FindObjectsOfType<AbstractScreen>();
+            for (var i = 0; i < sceneScreens.Length; i++)
             {
                 // Because of the Push below, a screen reached from another is always hidden before
                 // the next one is shown.
-                if (!scenesScreens[i].Equals(_firstScreen))
+                if (!sceneScreens[i].Equals(_firstScreen))
                 {
-                    Destroy(scenesScreens[i].gameObject);
+                    Destroy(sceneScreens[i].gameObject);
                 }
             }
             _createdScreenList.Add(_firstScreen);
