@@ -161,8 +161,7 @@ public class EditorViewController
 
     public EditorImageModel GetModel(PhotoEditorElement element)
     {
-        var model = element.GetModel();
-        return model;
+        return element.GetModel();
     }
 
     //ANIMATION

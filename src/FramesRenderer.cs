@@ -48,7 +48,7 @@ public class FramesRenderer : MonoBehaviour
                 // Example: with 10 frames and 3 repeats, frame 4 of the second pass reports
                 // (4+10)/30, about 0.47. The last frame reports 29/30, so this loop never reports
                 // 1.
-                callbackProgress((float)(i + repeat * frames.Length) / (float)(frames.Length * repeatsCount));
+                callbackProgress((float)(i + repeat * frames.Length) / (frames.Length * repeatsCount));
                 // One frame per yield keeps the main thread responsive while encoding.
                 yield return 0;
             }

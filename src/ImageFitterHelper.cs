@@ -43,9 +43,6 @@ public class ImageFitterHelper
             float cameraWidth = _cameraPoints[1].x - _cameraPoints[0].x;
             float cameraHeight = _cameraPoints[1].y - _cameraPoints[2].y;
 
-            float centerX = 0.0f;
-            float centerY = 0.0f;
-
             Bounds bounds = _bgImage.GetBounds();
             float imageWidth = bounds.size.x;
             float imageHeight = bounds.size.y;
@@ -66,7 +63,7 @@ public class ImageFitterHelper
                 }
                 newState = new PhotoEditorElement.ElementState()
                 {
-                    Center = new Vector2(centerX, centerY),
+                    Center = Vector2.zero,
                     Rotation = 0.0f,
                     Scale = coef
                 };
@@ -79,7 +76,7 @@ public class ImageFitterHelper
                 float coefY = (cameraHeight / imageHeight) * currentState.Scale;
                 newState = new PhotoEditorElement.ElementState()
                 {
-                    Center = new Vector2(centerX, centerY),
+                    Center = Vector2.zero,
                     Rotation = 0.0f,
                     Scale = Mathf.Max(coefX, coefY)
                 };

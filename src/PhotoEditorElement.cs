@@ -107,7 +107,7 @@ public class PhotoEditorElement : MonoBehaviour
             _tickTime = 0.04f;
             if (_model.sticker != null)
             {
-                _tickTime = 1f / (float)_model.sticker.FramesPerSecond;
+                _tickTime = 1f / _model.sticker.FramesPerSecond;
             }
             InvokeRepeating("Tick", _tickTime, _tickTime);
         }

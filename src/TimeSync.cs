@@ -49,8 +49,7 @@ public class TimeSync : MonoBehaviour
 			_isTimeSynced = true;
 
 			_startInternalTime = UnityEngine.Time.time;
-			int epoch = (int)((System.DateTime.UtcNow - new System.DateTime(1970, 1, 1)).TotalSeconds);
-			_startExternalTime = epoch;
+			_startExternalTime = (int)((System.DateTime.UtcNow - new System.DateTime(1970, 1, 1)).TotalSeconds);
 		}
 		else
 		{

@@ -194,8 +194,7 @@ namespace Dordevel.UI
 
             // Index 0 is taken to be the background; stickers are added after it.
             _bgImage = _editorController.GetImage(0);
-            bool bgImageExist = _bgImage != null;
-            if (bgImageExist)
+            if (_bgImage != null)
             {
                 _leanTouch.enabled = true;
                 _bgImage.SetRotateable(false);
@@ -242,8 +241,7 @@ namespace Dordevel.UI
 
         private void OnBackgroundChanged(Texture2D texture)
         {
-            bool bgImageExist = _bgImage != null;
-            if (bgImageExist)
+            if (_bgImage != null)
             {
                 // A newer pick cancels a pending swap, so only the last picked texture replaces
                 // the background.
@@ -269,8 +267,7 @@ namespace Dordevel.UI
 
         private void OnIconsDataLoaded(int count)
         {
-            bool isBgImageExist = _bgImage != null;
-            if (!isBgImageExist)
+            if (_bgImage == null)
             {
                 BigCameraButton.gameObject.SetActive(count <= 0);
                 CameraButton.gameObject.SetActive(count > 0);

@@ -59,8 +59,7 @@ namespace Dordevel.UI
             var hundredPercentBorder = UnityEngine.Screen.height / transform.lossyScale.x;
             // The panel height is on a 1280-unit reference height and scaled to the real one; e.g.
             // 1280 units high with panel 160 gives 1280 − 1120 = 160.
-            float topMaskSize = hundredPercentBorder - ((1280f - topPanelHeight) / 1280f) * hundredPercentBorder;
-            return topMaskSize;
+            return hundredPercentBorder - ((1280f - topPanelHeight) / 1280f) * hundredPercentBorder;
         }
 
         protected float GetBottomMaskHeight()
@@ -71,8 +70,7 @@ namespace Dordevel.UI
 
             // The space left below the panel minus a square as wide as the screen; e.g. 1280 by
             // 720 with 160 gives 1120 − 720 = 400. This can be negative on wide screens.
-            float bottomMaskSize = (((1280f - topPanelHeight) / 1280f) * hi) - wi;
-            return bottomMaskSize;
+            return (((1280f - topPanelHeight) / 1280f) * hi) - wi;
         }
 
         private void SetupMaskSize()
