@@ -23,8 +23,6 @@ namespace Dordevel.UI
             var sceneScreens = FindObjectsOfType<AbstractScreen>();
             for (var i = 0; i < sceneScreens.Length; i++)
             {
-                // Because of the Push below, a screen reached from another is always hidden before
-                // the next one is shown.
                 if (!sceneScreens[i].Equals(_firstScreen))
                 {
                     Destroy(sceneScreens[i].gameObject);
